@@ -1,0 +1,203 @@
+using System;
+using System.Web;
+using com.alrato.zalrilor.FrameWork;
+using com.alrato.zalrilor.QueryFacade;
+using com.alrato.zalrilor.EntityFacade;
+
+namespace com.alrato.zalrilor.BusinessLayer 
+{
+    /// <summary>
+    /// 短信发送API
+    /// </summary>
+    public class SendMessageAPI : SMSRequestBase 
+    {
+        /// <summary>
+        /// Like the mail API, these properties are not read when building or signing the request.
+        /// Only constructor arguments reach the gateway.
+        /// </summary>
+        private string _receivers;
+        /// <summary>
+        /// 接收人手机号码，多个接受人用逗号隔开
+        /// </summary>
+        public string Receivers
+        {
+            set { _receivers = value; }
+            get { return _receivers; }
+        }
+
+        private string _message;
+        /// <summary>
+        /// 短信内容
+        /// </summary>
+        public string Message
+        {
+            set { _message = value; }
+            get { return _message; }
+        }
+
+        private string _expiretime;
+        /// <summary>
+        /// 过期时间
+        /// </summary>
+        public string ExpireTime
+        {
+            set { _expiretime = value; }
+            get { return _expiretime; }
+        }
+
+        private int _maxsendcount;
+        /// <summary>
+        /// 最大重发次数
+        /// </summary>
+        public int MaxSendCount
+        {
+            set { _maxsendcount = value; }
+            get { return _maxsendcount; }
+        }
+
+        private string _smssign;
+        /// <summary>
+        /// 短信签名
+        /// </summary>
+        public string SMSSign
+        {
+            set { _smssign = value; }
+            get { return _smssign; }
+        }
+
+        private string _tradekeyid;
+        /// <summary>
+        /// 交易唯一标识
+        /// </summary>
+        public string TradeKeyID
+        {
+            set { _tradekeyid = value; }
+            get { return _tradekeyid; }
+        }
+
+        private int _smstype;
+        /// <summary>
+        /// 短信类型
+        /// </summary>
+        public int SMSType
+        {
+            set { _smstype = value; }
+            get { return _smstype; }
+        }
+
+        private int _channelid;
+        /// <summary>
+        /// 通道号
+        /// </summary>
+        public int ChannelID
+        {
+            set { _channelid = value; }
+            get { return _channelid; }
+        }
+
+        private int _isfixtime;
+        /// <summary>
+        /// 是否定时
+        /// </summary>
+        public int IsFixTime
+        {
+            set { _isfixtime = value; }
+            get { return _isfixtime; }
+        }
+        private string _fixtime;//发送时间数据格式为：yyyyMMddHHmmss长度为14
+
+        /// <summary>
+        /// 定时发送时间
+        /// </summary>
+        public string FixTime
+        {
+            set { _fixtime = value; }
+            get { return _fixtime; }
+        }
+
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        /// <param name="sender">发送人</param>
+        /// <param name="receivers">接收人手机号码</param>
+        /// <param name="message">发送内容</param>
+        /// <param name="expiretime">过去时间</param>
+        /// <param name="maxsendcount">最大发送次数</param>
+        /// <param name="smssign">签名</param>
+        /// <param name="tradekeyid">鉴权编号</param>
+        /// <param name="smstype">短信类型</param>
+        /// <param name="isfixtime">是否定时发送（0、立即发送 1、定时发送）</param>
+        /// <param name="fixtime">定时发送时间 要求格式：yyyyMMddHHmmss 长度14</param>
+        /// <param name="tradetype">请求类型</param>
+        /// <param name="merchantid">平台商户号</param>
+        /// <param name="orderno">请求序列号</param>
+        public SendMessageAPI(string sender, string receivers, string message,string expiretime,int maxsendcount,string smssign,
+            string tradekeyid,int smstype,int isfixtime,string fixtime,string tradetype,string tradecode,string merchantid,
+            string orderno)
+            : base(tradetype)
+        {
+            // Base constructor has already added merchantid, tradetype, orderno and tradetime, so
+            // these follow them in the posted body.
+            _requestList.Add("sender", sender);
+            _requestList.Add("tradecode", tradecode);
+            _requestList.Add("receivers", receivers);
+            _requestList.Add("message", message);
+            _requestList.Add("expiretime", expiretime);
+            _requestList.Add("maxsendcount", maxsendcount);
+            _requestList.Add("smssign", smssign);
+            _requestList.Add("tradekeyid", tradekeyid);
+            _requestList.Add("smstype", smstype);
+            string channelid = "";//增加商户是不用选择通道的，根据商户号进行配置
+            // This field is part of the signature list, so it contributes an empty string there as
+            // well.
+            _requestList.Add("channelid", channelid);
+            _requestList.Add("isfixtime", isfixtime);
+            _requestList.Add("SendFixTime", fixtime);
+
+        }
+       /// <summary>
+        /// 验证请求参数
+       /// </summary>
+       /// <returns></returns>
+        public override ResultPacket VerifyParamsToServer()
+        {
+            // Base fields are checked first. Unlike mail, a text message also needs a signature
+            // and a trade key ID.
+            ResultPacket vp = base.VerifyParamsToServer();
+            if (vp.IsError) return vp;
+            try
+            {
+                if (string.IsNullOrEmpty(_requestList["receivers"]))
+                    return new ResultPacket(true, "99", "短信接收人不能为空");
+                if (string.IsNullOrEmpty(_requestList["message"]))
+                    return new ResultPacket(true, "99", "短信内容不能为空");
+                if (string.IsNullOrEmpty(_requestList["smssign"]))
+                    return new ResultPacket(true, "99", "签名不能为空");
+                if (string.IsNullOrEmpty(_requestList["tradekeyid"]))
+                    return new ResultPacket(true, "99", "交易唯一编号不能为空");
+                return new ResultPacket();
+            }
+            catch (Exception ex)
+            {
+                return new ResultPacket(true, "99", ex.ToString());
+            }
+            
+        }
+        protected override string GetRequestSignatureSrc()
+        {
+            // tradecode comes first here, so the full string is merchantid + tradetype + tradecode
+            // + orderno + ... + fixtime, followed by the key. Changing this order changes the mac.
+            string sb = GetListByParams(_requestList, "tradecode" ,"orderno", "tradetime", "sender", "receivers", "message", "expiretime", "maxsendcount", "smssign", "tradekeyid", "smstype", "channelid", "isfixtime", "fixtime");
+            return sb;
+            
+        }
+        protected override ResultPacket DealProcess()
+        {
+            // No reply handling. A default ResultPacket is returned, and Execute treats it as
+            // success.
+            ResultPacket result = new ResultPacket();
+
+            return result;
+        }
+    }
+}
