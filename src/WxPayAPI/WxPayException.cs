@@ -1,5 +1,4 @@
 using System;
-using com.alrato.zalrilor.FrameWork.Logic;
 using com.alrato.zalrilor.EntityFacade;
 using com.alrato.zalrilor.EntityFacade.Json;
 using com.alrato.zalrilor.QueryFacade;

@@ -1,0 +1,13 @@
+namespace com.alrato.zalrilor.EntityFacade
+{
+    /// <summary>
+    /// 用户登录信息
+    /// </summary>
+    public class SYS_User_Login_Info
+    {
+        public int ID { get; set; }
+        public string loginname { get; set; }
+        public string loginpws { get; set; }
+        public string Token { get; set; }
+    }
+}
