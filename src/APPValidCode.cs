@@ -82,7 +82,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             {
                 ResultPacket rpk = SMSBll.MakeSMSCodeAndSend(_phone, (LANVAREX_SMSCode.EnumSMSTradeType)_smstype);
 
-                return new ResultPacket();
+                return rpk;
             }
             catch (Exception ex)
             {

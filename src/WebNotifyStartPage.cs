@@ -86,8 +86,8 @@ namespace com.alrato.zalrilor.BusinessLayer
                 return result;
             try
             {
-                JsonData data= JsonMapper.ToObject(_requestList["api_input"]);
-                if (_requestList["api_input"].IndexOf("isFirstLaunch") > -1)
+                JsonData data= JsonMapper.ToObject(_requestList["apiInput"]);
+                if (_requestList["apiInput"].IndexOf("isFirstLaunch") > -1)
                 {
                     if (data["isFirstLaunch"] != null)
                     {

@@ -117,7 +117,7 @@ namespace com.alrato.zalrilor.BusinessLayer
 
             try
             {
-                JsonData data = JsonMapper.ToObject(this._requestList["api_input"]);
+                JsonData data = JsonMapper.ToObject(this._requestList["apiInput"]);
                
                 if (data["versionApp"] == null)
                 {
@@ -141,28 +141,28 @@ namespace com.alrato.zalrilor.BusinessLayer
                         "平台代码不正确");
                 }
                 this._appCode = data["appCode"].ToString();
-                if (_requestList["api_input"].IndexOf("phone") > -1)
+                if (_requestList["apiInput"].IndexOf("phone") > -1)
                 {
                     if (data["phone"] != null)
                     {
                         this._phone = data["phone"].ToString();
                     }
                 }
-                if (_requestList["api_input"].IndexOf("channelNumber") > -1)
+                if (_requestList["apiInput"].IndexOf("channelNumber") > -1)
                 {
                     if (data["channelNumber"] != null)
                     {
                         this._channelNumber = data["channelNumber"].ToString();
                     }
                 }
-                if (_requestList["api_input"].IndexOf("iosAndriod") > -1)
+                if (_requestList["apiInput"].IndexOf("iosAndriod") > -1)
                 {
                     if (data["iosAndriod"] != null)
                     {
                         this._iosAndriod = data["iosAndriod"].ToString();
                     }
                 }
-                if (_requestList["api_input"].IndexOf("serialNumber") > -1)
+                if (_requestList["apiInput"].IndexOf("serialNumber") > -1)
                 {
                     if (data["serialNumber"] != null)
                     {

@@ -171,6 +171,8 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
                     req.API_Input = item.Api_Input;
                     req.API_Token = "";
                     respPacket = req.Execute();
+                    if (respPacket.IsError) sendFail++;
+                    else sendOk++;
                     item.ResultMessage = req.ResponseStr;
                     item.ResultCode = string.Format("[{0}],[{1}]", respPacket.ResultCode, respPacket.Description);
                     new LANVAREX_API_StaticConfigDAL().UpdateResult(item);

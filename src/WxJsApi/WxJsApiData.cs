@@ -174,9 +174,7 @@ namespace com.alrato.zalrilor.BusinessLayer.WxJsApi
         /// <returns></returns>
         public static WX_JSAPI_Ticket_Response GetJsApiTicket()
         {
-            // This overload returns an empty object and fetches nothing.
-            WX_JSAPI_Ticket_Response wx_jsapi_ticket_response = new WX_JSAPI_Ticket_Response();
-            return wx_jsapi_ticket_response;
+            return GetJsApiTicket("jsapi");
         }
 
         /// <summary>
