@@ -38,14 +38,22 @@ namespace Tests
             if (Directory.Exists("data"))
                 Directory.Delete("data", true);
             Directory.CreateDirectory("data");
+            Execute(File.ReadAllText("schema.sql"));
+            NewContext();
+        }
+
+        /// <summary>
+        /// Runs SQL on the test database, for rows that no job of the code writes.
+        /// </summary>
+        public static void Execute(string sql)
+        {
             using (SqliteConnection connection = new SqliteConnection(ConfigurationManager.AppSettings["ConnectionString"]))
             using (SqliteCommand command = connection.CreateCommand())
             {
                 connection.Open();
-                command.CommandText = File.ReadAllText("schema.sql");
+                command.CommandText = sql;
                 command.ExecuteNonQuery();
             }
-            NewContext();
         }
 
         private static void NewContext()
