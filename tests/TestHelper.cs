@@ -2,6 +2,7 @@
 // HttpContext with a session as the web host gives it, and a signed app request.
 using System;
 using System.Configuration;
+using System.Data;
 using System.IO;
 using System.Reflection;
 using System.Web;
@@ -47,12 +48,22 @@ namespace Tests
         /// </summary>
         public static void Execute(string sql)
         {
+            Query(sql);
+        }
+
+        /// <summary>
+        /// Reads rows of the test database, for what no job of the code reads back.
+        /// </summary>
+        public static DataTable Query(string sql)
+        {
             using (SqliteConnection connection = new SqliteConnection(ConfigurationManager.AppSettings["ConnectionString"]))
             using (SqliteCommand command = connection.CreateCommand())
             {
                 connection.Open();
                 command.CommandText = sql;
-                command.ExecuteNonQuery();
+                DataTable table = new DataTable();
+                table.Load(command.ExecuteReader());
+                return table;
             }
         }
 

@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using com.alrato.zalrilor.BusinessLayer.WxPayAPI;
+using Xunit;
+
+namespace Tests
+{
+    public class LogTests
+    {
+        public LogTests()
+        {
+            TestHelper.Reset();
+        }
+
+        [Fact]
+        public void EntriesGoToTheDaysFile()
+        {
+            Log.Debug("Pay", "debug text");
+            Log.Info("Pay", "info text");
+            Log.Error("Pay", "error text");
+            string[] lines = File.ReadAllLines(Path.Combine(Log.path, DateTime.Now.ToString("yyyy-MM-dd") + ".log"));
+            Assert.EndsWith("DEBUG Pay: debug text", lines[lines.Length - 3]);
+            Assert.EndsWith("INFO Pay: info text", lines[lines.Length - 2]);
+            Assert.EndsWith("ERROR Pay: error text", lines[lines.Length - 1]);
+        }
+    }
+}
