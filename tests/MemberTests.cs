@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Threading;
 using com.alrato.zalrilor.BusinessLayer;
 using com.alrato.zalrilor.EntityFacade;
 using com.alrato.zalrilor.QueryFacade;
@@ -69,7 +68,9 @@ namespace Tests
             {
                 try
                 {
-                    Thread.Sleep(500);
+                    while (!redis.StandardOutput.ReadLine().Contains("Ready to accept connections"))
+                    {
+                    }
                     Assert.False(Member_BLL.SetStepListToRedis(new RedisClient("127.0.0.1", 6391)).IsError);
                     using (FreeRedis.RedisClient reader = new FreeRedis.RedisClient("127.0.0.1:6391"))
                     {
