@@ -15,6 +15,7 @@ mkdir -p web/App_Data
     web/App_Data/zalrilor.db src/QueryFacade/schema.sql
 
 RUN=$(mktemp -d)
+chmod 711 "$RUN"  # nginx's worker (nobody) writes its temp folders inside
 trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$RUN"' EXIT
 trap 'exit 0' INT TERM
 

@@ -18,8 +18,8 @@ namespace com.alrato.zalrilor.BusinessLayer
                 string id,id_Tmp;
                 id = System.Guid.NewGuid().ToString("N");
                 id_Tmp = System.Guid.NewGuid().ToString("N");
-                string SavePath_Temp = filePath + "\\" + id_Tmp + exName;
-                string SavePath = filePath + "\\" + id + exName;
+                string SavePath_Temp = Path.Combine(filePath, id_Tmp + exName);
+                string SavePath = Path.Combine(filePath, id + exName);
 
                 File.Move(AllowedFilePath, SavePath_Temp);
 

@@ -70,6 +70,15 @@ namespace Tests
         }
 
         [Fact]
+        public void BindWxOpenidWithoutABindingLeavesTheDatabaseWritable()
+        {
+            HttpContext.Current.Session["UserName"] = "13800000001";
+            HttpContext.Current.Session["wxOpenid"] = "openid1";
+            Assert.False(new LoginBLL().BindWxOpenid().IsError);
+            Assert.False(LoginBLL.WriteMemLog(EnumLogType.LoginNet, EnumClientType.微信, EnumLogStatus.SUCCESS, "13800000001", "登录", "操作成功").IsError);
+        }
+
+        [Fact]
         public void WriteMemLogRecordsTheSession()
         {
             Assert.False(LoginBLL.WriteMemLog(EnumLogType.LoginNet, EnumClientType.微信, EnumLogStatus.SUCCESS, "13800000001", "登录", "操作成功").IsError);

@@ -56,6 +56,24 @@ namespace Tests
         }
 
         [Fact]
+        public void SmallImageIsKeptAsItIs()
+        {
+            byte[] png;
+            using (Bitmap bitmap = new Bitmap(10, 10))
+            using (MemoryStream stream = new MemoryStream())
+            {
+                bitmap.Save(stream, ImageFormat.Png);
+                png = stream.ToArray();
+            }
+            Assert.True(png.Length < 2000);
+            ResultPacket result = LoginBLL.UpLoadImg(Upload("head.png", png));
+            Assert.False(result.IsError, result.Description);
+            string saved = Path.Combine("data/headphoto", result.Description.Substring("http://127.0.0.1:8080/headphoto/".Length));
+            Assert.Equal(png, File.ReadAllBytes(saved));
+            Assert.Single(Directory.GetFiles("data/headphoto"));
+        }
+
+        [Fact]
         public void OtherFilesAreRefused()
         {
             ResultPacket result = LoginBLL.UpLoadImg(Upload("head.png", System.Text.Encoding.UTF8.GetBytes("<?php echo 1; ?>")));

@@ -21,7 +21,7 @@ namespace com.alrato.zalrilor.FrameWork
         public void BeginTransaction()
         {
             _connection.Open();
-            _transaction = _connection.BeginTransaction();
+            _transaction = _connection.BeginTransaction(true);
         }
 
         public void Commit()
