@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Web;
 using com.alrato.zalrilor.BusinessLayer;
 using com.alrato.zalrilor.EntityFacade;
@@ -71,6 +73,7 @@ namespace Tests
             Assert.Equal(1, (int)reply["resultCode"]);
             LANVAREX_SMSCode code = new LANVAREX_SMSCodeDAL().GetObjectByTradeTypeAndMemID(EnumSMSTradeType.FrontendReg, "13800000001", DateTime.Now.AddMinutes(-1));
             Assert.Equal(6, code.VerifyCode.Length);
+            Assert.Contains("\t13800000001\t本次注册的验证码是:" + code.VerifyCode + "，", File.ReadAllLines("stubs-data/outbox.txt").Last());
             Assert.Equal(8804, (int)Call("2004", "{\"phoneNo\":\"13800000001\",\"smsType\":\"1\"}")["resultCode"]);
         }
 

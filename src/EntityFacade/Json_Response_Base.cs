@@ -1,7 +1,7 @@
 namespace com.alrato.zalrilor.EntityFacade
 {
     /// <summary>
-    /// 返回结果（JYHAPI/RequestBLL 写作 Json_Response_Base.resultPackage）
+    /// 接口返回结果
     /// </summary>
     public class Json_Response_Base
     {
