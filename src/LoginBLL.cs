@@ -305,7 +305,7 @@ namespace com.alrato.zalrilor.BusinessLayer
                 string tempExtensionName = "";
                 if (System.IO.Path.GetExtension(Encoding.UTF8.GetString(Encoding.Default.GetBytes(file.FileName))) == "")
                 {
-                    tempExtensionName = file.FileName.Substring(file.FileName.LastIndexOf('?')).Replace("?", ".");
+                    tempExtensionName = file.FileName.LastIndexOf('?') < 0 ? "" : file.FileName.Substring(file.FileName.LastIndexOf('?')).Replace("?", ".");
                 }
                 else
                 {
@@ -457,6 +457,12 @@ namespace com.alrato.zalrilor.BusinessLayer
 
             LoginBLL loginbll = new LoginBLL();
             resultPackage respon1 = loginbll.CheckPhoneAuto(phoneNo);
+            //自动登录失败（成功时描述为“处理成功”）则登录失败
+            if (respon1.resultmessage != "处理成功")
+            {
+                WriteMemLog(EnumLogType.LoginNet, clientType, EnumLogStatus.FAIL, phoneNo, String.Format("{0},{1}登录失败", accounttype, uid), respon1.resultmessage);
+                return new ResultPacket(true, respon1.resultcode, respon1.resultmessage);
+            }
 
             Save_User_Login_Info();
             respon = new ResultPacket();
@@ -572,8 +578,8 @@ namespace com.alrato.zalrilor.BusinessLayer
                         respon.IsError = true;
                         respon.Description = "对不起，绑定失败,请重新登录";
                     }
-                    da.Commit();
                 }
+                da.Commit();
             }
             catch (Exception e)
             {

@@ -197,15 +197,12 @@ namespace com.alrato.zalrilor.BusinessLayer
                 new LANVAREX_SMSCodeDAL().UpdateUsedInfo(DJYH_SMSCode.ID, LANVAREX_SMSCode.EnumStatus.已使用);
                 return new ResultPacket(true, "8802", "验证码已失效，请重新获取");//没有获取到验证码
             }
-            //如果是修改密码，错误次数超过3次则验证码失效
-            if (DJYH_SMSCode.TradeType == 6)
+            //错误次数达到限定值则验证码失效
+            int errorNum = int.Parse(INITools.GetIniKeyValue("SMS", "CodeErrorNum"));//获取验证码输入错误次数的限定值
+            if (DJYH_SMSCode.ErrorNum >= errorNum)
             {
-                int errorNum = int.Parse(INITools.GetIniKeyValue("SMS", "CodeErrorNum"));//获取验证码输入错误次数的限定值
-                if (DJYH_SMSCode.ErrorNum >= errorNum)
-                {
-                    new LANVAREX_SMSCodeDAL().UpdateUsedInfo(DJYH_SMSCode.ID, LANVAREX_SMSCode.EnumStatus.已使用);
-                    return new ResultPacket(true, "8805", "验证码错误次数超过" + errorNum + "次，请重新获取");//验证码错误次数超过指定值，请重新获取
-                }
+                new LANVAREX_SMSCodeDAL().UpdateUsedInfo(DJYH_SMSCode.ID, LANVAREX_SMSCode.EnumStatus.已使用);
+                return new ResultPacket(true, "8805", "验证码错误次数超过" + errorNum + "次，请重新获取");//验证码错误次数超过指定值，请重新获取
             }
 
             if (DJYH_SMSCode.VerifyCode != validCode)
@@ -251,15 +248,12 @@ namespace com.alrato.zalrilor.BusinessLayer
                 new LANVAREX_SMSCodeDAL().UpdateUsedInfo(DJYH_SMSCode.ID, LANVAREX_SMSCode.EnumStatus.已使用);
                 return new ResultPacket(true, "8802", "验证码已失效，请重新获取");//没有获取到验证码
             }
-            //如果是修改密码，错误次数超过3次则验证码失效
-            if (DJYH_SMSCode.TradeType == 6)
+            //错误次数达到限定值则验证码失效
+            int errorNum = int.Parse(INITools.GetIniKeyValue("SMS", "CodeErrorNum"));//获取验证码输入错误次数的限定值
+            if (DJYH_SMSCode.ErrorNum >= errorNum)
             {
-                int errorNum = int.Parse(INITools.GetIniKeyValue("SMS", "CodeErrorNum"));//获取验证码输入错误次数的限定值
-                if (DJYH_SMSCode.ErrorNum >= errorNum)
-                {
-                    new LANVAREX_SMSCodeDAL().UpdateUsedInfo(DJYH_SMSCode.ID, LANVAREX_SMSCode.EnumStatus.已使用);
-                    return new ResultPacket(true, "8805", "验证码错误次数超过" + errorNum + "次，请重新获取");//验证码错误次数超过指定值，请重新获取
-                }
+                new LANVAREX_SMSCodeDAL().UpdateUsedInfo(DJYH_SMSCode.ID, LANVAREX_SMSCode.EnumStatus.已使用);
+                return new ResultPacket(true, "8805", "验证码错误次数超过" + errorNum + "次，请重新获取");//验证码错误次数超过指定值，请重新获取
             }
 
             if (DJYH_SMSCode.VerifyCode != validCode)
@@ -319,10 +313,10 @@ namespace com.alrato.zalrilor.BusinessLayer
         }
         public static ResultPacket MakeSMSCodeAndSend(string mobileNo, byte smsType, string picCode)
         {
-            //开发环境不做图片验证吗验证
-            if (picCode != "")
+            //App 请求（picCode 为 null）不做图片验证码验证
+            if (picCode != null)
             {
-                if (picCode.ToLower() != HttpContext.Current.Session["dt_session_code"].ToString().ToLower())
+                if (HttpContext.Current.Session["dt_session_code"] == null || picCode.ToLower() != HttpContext.Current.Session["dt_session_code"].ToString().ToLower())
                 {
                     return new ResultPacket(true, "8903", "图片验证码错误");
                 }
@@ -386,7 +380,7 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public static ResultPacket MakeSMSCodeAndSend(string mobileNo, LANVAREX_SMSCode.EnumSMSTradeType smsType)
         {
-            return MakeSMSCodeAndSend(mobileNo, (byte)smsType, "");
+            return MakeSMSCodeAndSend(mobileNo, (byte)smsType, null);
         }
     }
 }

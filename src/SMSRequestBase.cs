@@ -327,7 +327,7 @@ namespace com.alrato.zalrilor.BusinessLayer
                 result.IsError = true;
                 result.ResultCode = "99";
                 result.Description = ex.ToString();
-                UpdateSendLog(ex.ToString().Substring(0, 200), result);//更新日志
+                UpdateSendLog(ex.ToString().Length > 200 ? ex.ToString().Substring(0, 200) : ex.ToString(), result);//更新日志
                 return result;
             }
 
@@ -382,7 +382,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             try
             {
                 int TimeOut = 40;
-                int.TryParse(System.Configuration.ConfigurationManager.AppSettings["SMS_SendTimeOut"], out TimeOut);
+                if (!int.TryParse(System.Configuration.ConfigurationManager.AppSettings["SMS_SendTimeOut"], out TimeOut)) TimeOut = 40;
                 postResult = Utils.GetPageContent(_commandURL, sendString, _transencode, _transtype, false, TimeOut, ref errMsg);
                 // A reply of "-1" counts as a transport failure, and errMsg supplies the reason.
                 if (postResult == "-1")

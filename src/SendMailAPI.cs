@@ -144,7 +144,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             _requestList.Add("emailtype", emailtype);
             _requestList.Add("tasklevel",tasklevel);
             _requestList.Add("isfixtime", isfixtime);
-            _requestList.Add("SendFixTime", fixtime);
+            _requestList.Add("fixtime", fixtime);
 
         }
         /// <summary>

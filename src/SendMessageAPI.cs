@@ -152,7 +152,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             // well.
             _requestList.Add("channelid", channelid);
             _requestList.Add("isfixtime", isfixtime);
-            _requestList.Add("SendFixTime", fixtime);
+            _requestList.Add("fixtime", fixtime);
 
         }
        /// <summary>

@@ -250,6 +250,18 @@ namespace com.alrato.zalrilor.BusinessLayer
             return rpk;
         }
 
+        /// <summary>
+        /// 还原 JSON 中非 ASCII 字符的 \uXXXX 转义，引号、反斜杠等其余转义保持不变
+        /// </summary>
+        private static string UnescapeUnicode(string json)
+        {
+            return Regex.Replace(json, @"(?<!\\)((?:\\\\)*)\\u([0-9a-fA-F]{4})", m =>
+            {
+                int c = Convert.ToInt32(m.Groups[2].Value, 16);
+                return c < 0x80 ? m.Value : m.Groups[1].Value + (char)c;
+            });
+        }
+
         public virtual string Execute()
         {
             ResultPacket rpk = new ResultPacket(true);
@@ -258,7 +270,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             rpk = ValidateDataParms();
             if (rpk.IsError)
             {
-                response = Regex.Unescape(JsonMapper.ToJson(DealSendData(rpk)));
+                response = UnescapeUnicode(JsonMapper.ToJson(DealSendData(rpk)));
                 UpdateReceive(response, _receiveRequestString, rpk);
                 return response;
             }
@@ -268,13 +280,13 @@ namespace com.alrato.zalrilor.BusinessLayer
             if (rpk.IsError)
             {
                 rpk.IsError = true;
-                response = Regex.Unescape(JsonMapper.ToJson(DealSendData(rpk)));
+                response = UnescapeUnicode(JsonMapper.ToJson(DealSendData(rpk)));
                 UpdateReceive(response, "", rpk);
                 return response;
             }
 
             rpk = DealProcess();
-            response = Regex.Unescape(JsonMapper.ToJson(DealSendData(rpk)));
+            response = UnescapeUnicode(JsonMapper.ToJson(DealSendData(rpk)));
             UpdateReceive(response, _receiveRequestString, rpk);
             return response;
         }

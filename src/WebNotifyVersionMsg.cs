@@ -141,28 +141,28 @@ namespace com.alrato.zalrilor.BusinessLayer
                         "平台代码不正确");
                 }
                 this._appCode = data["appCode"].ToString();
-                if (_requestList["apiInput"].IndexOf("phone") > -1)
+                if (data.ContainsKey("phone"))
                 {
                     if (data["phone"] != null)
                     {
                         this._phone = data["phone"].ToString();
                     }
                 }
-                if (_requestList["apiInput"].IndexOf("channelNumber") > -1)
+                if (data.ContainsKey("channelNumber"))
                 {
                     if (data["channelNumber"] != null)
                     {
                         this._channelNumber = data["channelNumber"].ToString();
                     }
                 }
-                if (_requestList["apiInput"].IndexOf("iosAndriod") > -1)
+                if (data.ContainsKey("iosAndriod"))
                 {
                     if (data["iosAndriod"] != null)
                     {
                         this._iosAndriod = data["iosAndriod"].ToString();
                     }
                 }
-                if (_requestList["apiInput"].IndexOf("serialNumber") > -1)
+                if (data.ContainsKey("serialNumber"))
                 {
                     if (data["serialNumber"] != null)
                     {
@@ -217,7 +217,7 @@ namespace com.alrato.zalrilor.BusinessLayer
                     }
 
                     this._upgradeSelect = ((int)appversion.UpgradeSelect).ToString();
-                    this._appVersion = _appVersion.TrimEnd('.');
+                    this._appVersion = string.Join(".", appversion.AppVersion.ToString().ToCharArray());
                     this._upgradeContent = appversion.UpgradeContent;
                 }
                 return new ResultPacket();

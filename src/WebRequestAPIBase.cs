@@ -365,7 +365,10 @@ namespace com.alrato.zalrilor.BusinessLayer
                     packet.IsError = true;
                     packet.ResultCode = "80";
                     packet.Description = "网络连接失败，请重新尝试";
-                    this.UpdateSendLog("-1," + responseDesp, "", packet);
+                    if (isWriteLog)
+                    {
+                        this.UpdateSendLog("-1," + responseDesp, "", packet);
+                    }
                     return packet;
                 }
             }
@@ -376,7 +379,7 @@ namespace com.alrato.zalrilor.BusinessLayer
                 packet.Description = e.ToString()+e.StackTrace;
                 if (isWriteLog)
                 {
-                    this.UpdateSendLog(e.ToString().Substring(0, 200) + "," + responseDesp, "", packet);
+                    this.UpdateSendLog((e.ToString().Length > 200 ? e.ToString().Substring(0, 200) : e.ToString()) + "," + responseDesp, "", packet);
                 }
                 return packet;
             }

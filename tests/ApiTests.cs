@@ -48,11 +48,13 @@ namespace Tests
         [Fact]
         public void VersionCheck2002()
         {
-            new VersionBLL().Insert(new Net_APP_Version { AppCode = "zal", AppVersion = 103, Platform = 2, AndriodUrl = "http://127.0.0.1/app.apk", UpgradeSelect = Net_APP_Version.EnumUpgradeSelect.Force, UpgradeContent = "修复" });
+            new VersionBLL().Insert(new Net_APP_Version { AppCode = "zal", AppVersion = 103, Platform = 2, AndriodUrl = "http://127.0.0.1/app.apk", UpgradeSelect = Net_APP_Version.EnumUpgradeSelect.Force, UpgradeContent = "修复\"登录\"问题" });
             JsonData reply = Call("2002", "{\"versionApp\":\"1.0.2\",\"appCode\":\"zal\",\"iosAndriod\":\"android\",\"channelNumber\":\"c1\"}");
             Assert.Equal(1, (int)reply["resultCode"]);
             Assert.Equal("http://127.0.0.1/app_c1.apk", (string)reply["appUrl"]);
             Assert.Equal("2", (string)reply["upgradeSelect"]);
+            Assert.Equal("1.0.3", (string)reply["appVersion"]);
+            Assert.Equal("修复\"登录\"问题", (string)reply["upgradeContent"]);
             Assert.Equal("", (string)Call("2002", "{\"versionApp\":\"1.0.3\",\"appCode\":\"zal\",\"iosAndriod\":\"android\"}")["appUrl"]);
         }
 

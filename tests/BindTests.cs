@@ -55,6 +55,16 @@ namespace Tests
         }
 
         [Fact]
+        public void MemberULoginFailsWhenThePlatformDoes()
+        {
+            LANVAREX_Phone_MivovexBind bind;
+            LoginBLL.RecordBindInfo("13800000001", "openid1", "", EnumAccountType.WX, "at", "rt", "7200", "");
+            TestHelper.WithSetting("JYHAPI_url", "http://127.0.0.1:1/api/", () =>
+                Assert.True(LoginBLL.MemberULogin(EnumAccountType.WX, "openid1", 0, "127.0.0.1", EnumClientType.微信, "13800000001", out bind).IsError));
+            Assert.Equal(0, TestHelper.Query("SELECT * FROM LANVAREX_Phone_Log WHERE Status=1").Rows.Count);
+        }
+
+        [Fact]
         public void BindWxOpenidMovesTheBindingToTheSessionsPhone()
         {
             Assert.Equal("需重新登录", new LoginBLL().BindWxOpenid().Description);

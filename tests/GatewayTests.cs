@@ -38,6 +38,21 @@ namespace Tests
         }
 
         [Fact]
+        public void SmsWithoutATimeoutSettingIsSent()
+        {
+            TestHelper.WithSetting("SMS_SendTimeOut", null, () => Assert.False(new SMSBll().SendSmsByPhone("13800000001", "您好").IsError));
+        }
+
+        [Fact]
+        public void FixedTimeIsSentUnderItsSignedName()
+        {
+            Assert.False(new SMSBll().SendMessageAPI("13800000001", "您好", "", 1, "zalrilor", "0", 3, 1, "20261215080000", 1, "sms_code", "100001", "").IsError);
+            Assert.False(new SMSBll().SendMailAPI("me@127.0.0.1", "you@127.0.0.1", "正文", "", 1, "", "", 1, 1, "20261215080000", 2, "", "100001", "", "主题").IsError);
+            foreach (System.Data.DataRow log in TestHelper.Query("SELECT * FROM SYS_SMSSendLog").Rows)
+                Assert.Contains("&fixtime=20261215080000", (string)log["Data"]);
+        }
+
+        [Fact]
         public void MailAndWeChatAreAccepted()
         {
             Assert.False(new SMSBll().SendMailAPI("me@127.0.0.1", "you@127.0.0.1", "正文", "", 1, "", "", 1, 0, "", 2, "", "100001", "", "主题").IsError);

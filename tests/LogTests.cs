@@ -23,5 +23,14 @@ namespace Tests
             Assert.EndsWith("INFO Pay: info text", lines[lines.Length - 2]);
             Assert.EndsWith("ERROR Pay: error text", lines[lines.Length - 1]);
         }
+
+        [Fact]
+        public void RequestsLoggingAtOnceAllGetTheirLine()
+        {
+            string file = Path.Combine(Log.path, DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            int before = File.Exists(file) ? File.ReadAllLines(file).Length : 0;
+            System.Threading.Tasks.Parallel.For(0, 200, i => Log.Info("Pay", "request " + i));
+            Assert.Equal(before + 200, File.ReadAllLines(file).Length);
+        }
     }
 }

@@ -1,7 +1,9 @@
 // Test helpers: the tests' own stand-ins (started once), a fresh SQLite database from the schema, an
 // HttpContext with a session as the web host gives it, and a signed app request.
 using System;
+using System.Collections.Specialized;
 using System.Configuration;
+using System.Configuration.Internal;
 using System.Data;
 using System.IO;
 using System.Reflection;
@@ -64,6 +66,49 @@ namespace Tests
                 DataTable table = new DataTable();
                 table.Load(command.ExecuteReader());
                 return table;
+            }
+        }
+
+        /// <summary>
+        /// Runs action with one appSetting changed (null removes it), then puts the settings back.
+        /// </summary>
+        public static void WithSetting(string key, string value, Action action)
+        {
+            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            IInternalConfigSystem inner = (IInternalConfigSystem)configSystem.GetValue(null);
+            NameValueCollection settings = new NameValueCollection(ConfigurationManager.AppSettings);
+            settings.Remove(key);
+            if (value != null)
+                settings[key] = value;
+            configSystem.SetValue(null, new SettingsOverride { Inner = inner, Settings = settings });
+            try
+            {
+                action();
+            }
+            finally
+            {
+                configSystem.SetValue(null, inner);
+            }
+        }
+
+        private class SettingsOverride : IInternalConfigSystem
+        {
+            public IInternalConfigSystem Inner;
+            public NameValueCollection Settings;
+
+            public object GetSection(string configKey)
+            {
+                return configKey == "appSettings" ? Settings : Inner.GetSection(configKey);
+            }
+
+            public void RefreshConfig(string sectionName)
+            {
+                Inner.RefreshConfig(sectionName);
+            }
+
+            public bool SupportsUserConfig
+            {
+                get { return Inner.SupportsUserConfig; }
             }
         }
 

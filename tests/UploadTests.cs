@@ -71,6 +71,7 @@ namespace Tests
             string saved = Path.Combine("data/headphoto", result.Description.Substring("http://127.0.0.1:8080/headphoto/".Length));
             Assert.Equal(png, File.ReadAllBytes(saved));
             Assert.Single(Directory.GetFiles("data/headphoto"));
+            Assert.False(LoginBLL.UpLoadImg(Upload("blob", png)).IsError);
         }
 
         [Fact]

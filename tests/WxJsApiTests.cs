@@ -44,6 +44,8 @@ namespace Tests
 
             WX_JSAPI_cardExt ext = new WX_JSAPI_cardExt { code = "c9", timestamp = "1700000000", nonce_str = "b2" };
             Assert.Equal(Sha1("1700000000b2c9card1ticket"), WxJsApiData.getSign("card1", new WX_JSAPI_Ticket_Response { ticket = " ticket " }, ext));
+            ext.code = "C9";
+            Assert.Equal(Sha1("1700000000C9b2card1ticket"), WxJsApiData.getSign("card1", new WX_JSAPI_Ticket_Response { ticket = "ticket" }, ext));
 
             Assert.Equal("cba", WxJsApiData.DictonarySortByValue(new Dictionary<string, string> { { "x", "b" }, { "y", "c" }, { "z", "a" } }));
         }

@@ -204,10 +204,10 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
         {
             ResultPacket packet = new ResultPacket();
             LANVAREX_API_SendList mod = new LANVAREX_API_SendList();
-            string sendKey = System.Web.HttpContext.Current.Session["UserName"].ToString() + "_" + couponCode;
-            mod = new LANVAREX_API_SendListDAL().GetModel(sendKey);
             try
             {
+                string sendKey = System.Web.HttpContext.Current.Session["UserName"].ToString() + "_" + couponCode;
+                mod = new LANVAREX_API_SendListDAL().GetModel(sendKey);
                 if (mod == null)
                 {
                     mod = new LANVAREX_API_SendList();

@@ -291,7 +291,7 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
                 result.IsError = true;
                 result.ResultCode = "99";
                 result.Description = ex.ToString() + ex.StackTrace;
-                UpdateSendLog(ex.ToString().Substring(0, 200) + "," + szException, "", result);  //更新数据发送日志的应答域
+                UpdateSendLog((ex.ToString().Length > 200 ? ex.ToString().Substring(0, 200) : ex.ToString()) + "," + szException, "", result);  //更新数据发送日志的应答域
                 return result;
             }
 

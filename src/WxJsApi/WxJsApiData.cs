@@ -59,7 +59,7 @@ namespace com.alrato.zalrilor.BusinessLayer.WxJsApi
             // Card signatures sort the values themselves, not key names, and join them with no
             // separator; null fields become empty strings so they still take part in the sort.
             var list = new[] { cardid, wx_jsapi_ticket_response.ticket.Trim(), wx_jsapi_cardext.code ?? "", wx_jsapi_cardext.openid ?? "", 
-                wx_jsapi_cardext.timestamp ?? "",wx_jsapi_cardext.nonce_str ?? ""}.OrderBy(s => s);
+                wx_jsapi_cardext.timestamp ?? "",wx_jsapi_cardext.nonce_str ?? ""}.OrderBy(s => s, StringComparer.Ordinal);
             string str;
             str = string.Join("", list);
             // This yields the uppercase hex SHA1 of the joined string.
@@ -224,9 +224,8 @@ namespace com.alrato.zalrilor.BusinessLayer.WxJsApi
                 }
                 catch (Exception)
                 {
-                    // A corrupt cache file gives null rather than a refresh, so the same file
-                    // keeps failing until it is rewritten.
-                    wx_jsapi_ticket_response = null;
+                    // A corrupt cache file is replaced by a ticket fetched anew from the gateway.
+                    wx_jsapi_ticket_response = getJsApiTicketFromMessageGateway(tradecode, Ticket_Path);
                 }
             }
             #endregion

@@ -12,6 +12,8 @@ namespace com.alrato.zalrilor.BusinessLayer.WxPayAPI
         /// later writes go to the same folder.
         /// </summary>
         public static string path = HttpContext.Current.Request.PhysicalApplicationPath + "logs";
+
+        private static object writeLock = new object();
         
         public static void Debug(string className, string content)
         {
@@ -41,12 +43,15 @@ namespace com.alrato.zalrilor.BusinessLayer.WxPayAPI
             // file.
             string logFile = path + "/" + DateTime.Now.ToString("yyyy-MM-dd") + ".log";
             
-            // Each entry opens the file, appends one line and closes it again.
-            StreamWriter sw = File.AppendText(logFile);
-            string log = now + " " + type + " " + className + ": " + content;
+            // Each entry opens the file, appends one line and closes it again, one writer at a time.
+            lock (writeLock)
+            {
+                StreamWriter sw = File.AppendText(logFile);
+                string log = now + " " + type + " " + className + ": " + content;
 
-            sw.WriteLine(log);
-            sw.Close();
+                sw.WriteLine(log);
+                sw.Close();
+            }
         }
     }
 }
