@@ -77,17 +77,17 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyLotteryMsg = new JsonData();
+            this._replyMsg = new JsonData();
             if (!result.IsError)
             {
-                this._replyLotteryMsg = JsonMapper.ToObject(this._responseStr);
+                this._replyMsg = JsonMapper.ToObject(this._responseStr);
               
             }
             else
             {
-                this._replyLotteryMsg = base.DealSendData(result);
+                this._replyMsg = base.DealSendData(result);
             }
-            return this._replyLotteryMsg;
+            return this._replyMsg;
         }
         private string _responseStr;
         protected override ResultPacket DealProcess()

@@ -41,9 +41,9 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// </summary>
         public override JsonData DealSendData(ResultPacket result)
         {
-            _replyLotteryMsg = new JsonData();
-            _replyLotteryMsg = base.DealSendData(result);
-            return _replyLotteryMsg;
+            _replyMsg = new JsonData();
+            _replyMsg = base.DealSendData(result);
+            return _replyMsg;
         }
 
         protected override ResultPacket DealProcess()

@@ -76,12 +76,12 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyLotteryMsg = new JsonData();
+            this._replyMsg = new JsonData();
             
-                this._replyLotteryMsg = base.DealSendData(result); ;
-                this._replyLotteryMsg["list"] = JsonMapper.ToObject(JsonHelper.ToJsonString(_list));
+                this._replyMsg = base.DealSendData(result); ;
+                this._replyMsg["list"] = JsonMapper.ToObject(JsonHelper.ToJsonString(_list));
             
-            return this._replyLotteryMsg;
+            return this._replyMsg;
         }
        
         protected override ResultPacket DealProcess()

@@ -71,9 +71,9 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyLotteryMsg = new JsonData();
-            this._replyLotteryMsg = base.DealSendData(result); 
-             return this._replyLotteryMsg;
+            this._replyMsg = new JsonData();
+            this._replyMsg = base.DealSendData(result); 
+             return this._replyMsg;
         }
 
         protected override ResultPacket DealProcess()

@@ -17,16 +17,16 @@ namespace com.alrato.zalrilor.BusinessLayer
         public ResultPacket SendMessageAPI(string receivers, string message, string expiretime, int maxsendcount, string smssign, string tradekeyid, int smstype, int isfixtime, string fixtime, int tradetype, string tradecode, string merchantid, string orderno)
         {
 
-            #region 创建类实例Global
+            #region 创建类实例messageApi
 
             //创建类实例
-            SendMessageAPI Global = new SendMessageAPI("", receivers, message, expiretime, maxsendcount, smssign, tradekeyid, smstype, isfixtime, fixtime, "sendmessage", tradecode, merchantid, orderno);
+            SendMessageAPI messageApi = new SendMessageAPI("", receivers, message, expiretime, maxsendcount, smssign, tradekeyid, smstype, isfixtime, fixtime, "sendmessage", tradecode, merchantid, orderno);
 
             #endregion
             ResultPacket Response = new ResultPacket();
 
             //向服务端发送请求
-            Response = Global.Execute();
+            Response = messageApi.Execute();
 
             //执行失败
             if (Response.IsError)
@@ -41,18 +41,18 @@ namespace com.alrato.zalrilor.BusinessLayer
             string smssign, string tradekeyid, int mailtype, int isfixtime, string fixtime, int tradetype, string tradecode, string merchantid, string orderno, string mailsubject)
         {
 
-            #region 创建类实例Form
+            #region 创建类实例mailApi
 
             //创建类实例
 
-            SendMailAPI Form = new SendMailAPI(sender, receivers, message, expiretime, maxsendcount, mailtype, isfixtime, fixtime, "sendemail", merchantid, orderno, mailsubject, 1);
+            SendMailAPI mailApi = new SendMailAPI(sender, receivers, message, expiretime, maxsendcount, mailtype, isfixtime, fixtime, "sendemail", merchantid, orderno, mailsubject, 1);
 
 
             #endregion
             ResultPacket Response = new ResultPacket();
 
             //向服务端发送请求
-            Response = Form.Execute();
+            Response = mailApi.Execute();
 
             //执行失败
             if (Response.IsError)
@@ -68,27 +68,27 @@ namespace com.alrato.zalrilor.BusinessLayer
             string tradekeyid, string channelid, string isfixtime, string fixtime, string TradeCode)
         {
 
-            #region 创建类实例Form
+            #region 创建类实例wxApi
 
             //创建类实例
 
-            SendWeiXinAPI Form = new SendWeiXinAPI(tradetype, Sender, receivers, message, expiretime, maxsendcount, wxtype, tradekeyid, channelid, isfixtime, fixtime, TradeCode);
+            SendWeiXinAPI wxApi = new SendWeiXinAPI(tradetype, Sender, receivers, message, expiretime, maxsendcount, wxtype, tradekeyid, channelid, isfixtime, fixtime, TradeCode);
 
             #endregion
             ResultPacket Response = new ResultPacket();
 
             //向服务端发送请求
-            Response = Form.Execute();
+            Response = wxApi.Execute();
 
             //执行失败
             if (Response.IsError)
             {
-                SMSBll.Response = Form.Response;
+                SMSBll.Response = wxApi.Response;
 
                 return Response;
             }
 
-            SMSBll.Response = Form.Response;
+            SMSBll.Response = wxApi.Response;
             return Response;
         }
 

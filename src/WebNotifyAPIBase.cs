@@ -93,8 +93,8 @@ namespace com.alrato.zalrilor.BusinessLayer
         protected string _aeskey = string.Empty;
         protected RequestCollection _requestList;
         protected int _intReceiveID;
-        protected JsonData _receiveLotteryMsg = new JsonData();
-        protected JsonData _replyLotteryMsg = new JsonData();
+        protected JsonData _receiveMsg = new JsonData();
+        protected JsonData _replyMsg = new JsonData();
         protected RequestCollection _responseList = new RequestCollection("utf-8");
 
         private static uint _serial = 0;
@@ -171,17 +171,17 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public virtual JsonData DealSendData(ResultPacket result)
         {
-            _replyLotteryMsg = new JsonData();
+            _replyMsg = new JsonData();
             if (result.IsError)
             {
-                _replyLotteryMsg["resultCode"] = int.Parse(result.ResultCode);
+                _replyMsg["resultCode"] = int.Parse(result.ResultCode);
             }
             else
             {
-                _replyLotteryMsg["resultCode"] = int.Parse("1");
+                _replyMsg["resultCode"] = int.Parse("1");
             }
-            _replyLotteryMsg["resultMessage"] = result.Description;
-            return _replyLotteryMsg;
+            _replyMsg["resultMessage"] = result.Description;
+            return _replyMsg;
         }
 
         protected virtual ResultPacket ValidateDataParms()

@@ -14,11 +14,11 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// <returns></returns>
         public static WebNotifyAPIBase GetInstance()
         {
-            FrameWork.RequestCollection receiveString;
+            FrameWork.RequestCollection request;
             try
             {
-                receiveString = new FrameWork.RequestCollection(HttpContext.Current.Request.Form);
-                return GetInstance(receiveString["apiTarget"].ToString(), receiveString);
+                request = new FrameWork.RequestCollection(HttpContext.Current.Request.Form);
+                return GetInstance(request["apiTarget"].ToString(), request);
             }
             catch (Exception ex)
             {
@@ -31,28 +31,28 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// API工厂的静态方法
         /// </summary>
         /// <param name="command">API接口代码</param>
-        /// <param name="xmlString">接收的请求数据</param>
+        /// <param name="request">接收的请求数据</param>
         /// <returns></returns>
-        public static WebNotifyAPIBase GetInstance(string command, FrameWork.RequestCollection xmlString)
+        public static WebNotifyAPIBase GetInstance(string command, FrameWork.RequestCollection request)
         {
             switch (command.Trim())
             {
                 case "2001"://首页
-                    return new WebNotifyStartPage(xmlString);
+                    return new WebNotifyStartPage(request);
                 case "2002"://版本更新
-                    return new WebNotifyVersionMsg(xmlString);
+                    return new WebNotifyVersionMsg(request);
 
                 case "2003"://统计
-                    return new APPNotifyStepRecord(xmlString);
+                    return new APPNotifyStepRecord(request);
 
                 case "2004": //验证码
-                    return new APPValidCode(xmlString);
+                    return new APPValidCode(request);
                 case "2005": //注册
-                    return new APPReg(xmlString);
+                    return new APPReg(request);
                 case "2006"://登录
-                    return new APPLogin(xmlString);
+                    return new APPLogin(request);
                 case "2007"://搜索
-                    return new APPSearch(xmlString);
+                    return new APPSearch(request);
                 
             }
           

@@ -108,14 +108,14 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// </summary>
         public override JsonData DealSendData(ResultPacket result)
         {
-            _replyLotteryMsg = new JsonData();
-            _replyLotteryMsg = base.DealSendData(result);
-            _replyLotteryMsg["keys"] = JsonMapper.ToObject(JsonMapper.ToJson(_keys));
-            _replyLotteryMsg["serialNumber"] = (JsonData)_serialNumber;
-            _replyLotteryMsg["pageJump"] = JsonMapper.ToObject(JsonMapper.ToJson(_pageJump));
-            _replyLotteryMsg["firstUrl"] = (JsonData)_firstUrl;
-            _replyLotteryMsg["bootView"] = JsonMapper.ToObject(JsonMapper.ToJson(_bootView));
-            return _replyLotteryMsg;
+            _replyMsg = new JsonData();
+            _replyMsg = base.DealSendData(result);
+            _replyMsg["keys"] = JsonMapper.ToObject(JsonMapper.ToJson(_keys));
+            _replyMsg["serialNumber"] = (JsonData)_serialNumber;
+            _replyMsg["pageJump"] = JsonMapper.ToObject(JsonMapper.ToJson(_pageJump));
+            _replyMsg["firstUrl"] = (JsonData)_firstUrl;
+            _replyMsg["bootView"] = JsonMapper.ToObject(JsonMapper.ToJson(_bootView));
+            return _replyMsg;
         }
 
         protected override ResultPacket DealProcess()

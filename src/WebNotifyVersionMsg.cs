@@ -182,13 +182,13 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyLotteryMsg = new JsonData();
-            this._replyLotteryMsg = base.DealSendData(result); 
-            this._replyLotteryMsg["appUrl"] = _appUrl;
-            this._replyLotteryMsg["upgradeSelect"] = _upgradeSelect;
-            this._replyLotteryMsg["appVersion"] = _appVersion;
-            this._replyLotteryMsg["upgradeContent"] = _upgradeContent;
-            return this._replyLotteryMsg;
+            this._replyMsg = new JsonData();
+            this._replyMsg = base.DealSendData(result); 
+            this._replyMsg["appUrl"] = _appUrl;
+            this._replyMsg["upgradeSelect"] = _upgradeSelect;
+            this._replyMsg["appVersion"] = _appVersion;
+            this._replyMsg["upgradeContent"] = _upgradeContent;
+            return this._replyMsg;
         }
         protected override ResultPacket DealProcess()
         {
