@@ -54,7 +54,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             }
             result.resultcode = "0";
 
-            result.resultmessage = JsonHelper.ToJsonString((UserPackage)HttpContext.Current.Session["UserMod"]);
+            result.resultmessage = JsonHelper.ToJsonString(HttpContext.Current.Session["UserMod"]);
             
             return result;
         }

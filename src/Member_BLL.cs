@@ -42,8 +42,8 @@ namespace com.alrato.zalrilor.BusinessLayer
                         if (member_step.StepCount < int.Parse(stepCount))
                         {
                             member_step.StepCount = int.Parse(stepCount);
-                            member_step.CCERS = ((decimal)int.Parse(stepCount) * config.CCERS) / (decimal)config.StepCount;
-                            member_step.CarbonCurrency = ((decimal)int.Parse(stepCount) * config.CarbonCurrency) / (decimal)config.StepCount;
+                            member_step.CCERS = (int.Parse(stepCount) * config.CCERS) / config.StepCount;
+                            member_step.CarbonCurrency = (int.Parse(stepCount) * config.CarbonCurrency) / config.StepCount;
                             member_step_dal.Update(member_step);
                         }
                     }
@@ -53,8 +53,8 @@ namespace com.alrato.zalrilor.BusinessLayer
                         member_step.PhoneCode = phoneCode;
                         member_step.MobileNo = mobileNo;
                         member_step.StepCount = int.Parse(stepCount);
-                        member_step.CCERS = ((decimal)int.Parse(stepCount) * config.CCERS) / (decimal)config.StepCount;
-                        member_step.CarbonCurrency = ((decimal)int.Parse(stepCount) * config.CarbonCurrency) / (decimal)config.StepCount;
+                        member_step.CCERS = (int.Parse(stepCount) * config.CCERS) / config.StepCount;
+                        member_step.CarbonCurrency = (int.Parse(stepCount) * config.CarbonCurrency) / config.StepCount;
                         member_step.AccountDate = DateTime.Parse(accountDate);
                         member_step_dal.Insert(member_step);
                     }

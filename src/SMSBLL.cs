@@ -330,7 +330,7 @@ namespace com.alrato.zalrilor.BusinessLayer
 
             LANVAREX_SMSCode entity = null;
             //获取改类型的验证码
-            entity = new LANVAREX_SMSCodeDAL().GetObjectByTradeTypeAndMemID((int)smsType, mobileNo, getTime);
+            entity = new LANVAREX_SMSCodeDAL().GetObjectByTradeTypeAndMemID(smsType, mobileNo, getTime);
 
             if (entity != null)
             {

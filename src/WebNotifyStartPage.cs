@@ -111,9 +111,9 @@ namespace com.alrato.zalrilor.BusinessLayer
             _replyMsg = new JsonData();
             _replyMsg = base.DealSendData(result);
             _replyMsg["keys"] = JsonMapper.ToObject(JsonMapper.ToJson(_keys));
-            _replyMsg["serialNumber"] = (JsonData)_serialNumber;
+            _replyMsg["serialNumber"] = _serialNumber;
             _replyMsg["pageJump"] = JsonMapper.ToObject(JsonMapper.ToJson(_pageJump));
-            _replyMsg["firstUrl"] = (JsonData)_firstUrl;
+            _replyMsg["firstUrl"] = _firstUrl;
             _replyMsg["bootView"] = JsonMapper.ToObject(JsonMapper.ToJson(_bootView));
             return _replyMsg;
         }
