@@ -77,7 +77,6 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyMsg = new JsonData();
             if (!result.IsError)
             {
                 this._replyMsg = JsonMapper.ToObject(this._responseStr);
@@ -97,10 +96,7 @@ namespace com.alrato.zalrilor.BusinessLayer
                
                 LoginBLL loginbll = new LoginBLL();
 
-                var result = loginbll.CheckPhoneLogin(_phone, _validcode, out _responseStr);
-
-             
-                return result;
+                return loginbll.CheckPhoneLogin(_phone, _validcode, out _responseStr);
             }
             catch (Exception ex)
             {

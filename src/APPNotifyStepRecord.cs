@@ -41,7 +41,6 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// </summary>
         public override JsonData DealSendData(ResultPacket result)
         {
-            _replyMsg = new JsonData();
             _replyMsg = base.DealSendData(result);
             return _replyMsg;
         }
@@ -57,8 +56,7 @@ namespace com.alrato.zalrilor.BusinessLayer
                 result = JYHAPI.RequestBLL.Request_Common(url_API, API_Input, "", out responseStr);
 
                 //处理用户上送报文
-                JsonData API_Input_Json = new JsonData();
-                API_Input_Json = JsonMapper.ToObject(API_Input);
+                JsonData API_Input_Json = JsonMapper.ToObject(API_Input);
                 string phone = API_Input_Json["phone"].ToString();
                 string equipmentCode = API_Input_Json["equipmentCode"].ToString();
                 JsonData data = API_Input_Json["data"];

@@ -94,7 +94,6 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyMsg = new JsonData();
             if (!result.IsError)
             {
                 this._replyMsg = JsonMapper.ToObject(this._responseStr);
@@ -113,8 +112,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             {
 
                 LoginBLL loginbll = new LoginBLL();
-               var result= loginbll.CheckPhoneReg(_phone, _validcode, _password, out _responseStr); 
-                return result;
+                return loginbll.CheckPhoneReg(_phone, _validcode, _password, out _responseStr);
             }
             catch (Exception ex)
             {

@@ -76,11 +76,8 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyMsg = new JsonData();
-            
-                this._replyMsg = base.DealSendData(result); ;
-                this._replyMsg["list"] = JsonMapper.ToObject(JsonHelper.ToJsonString(_list));
-            
+            this._replyMsg = base.DealSendData(result);
+            this._replyMsg["list"] = JsonMapper.ToObject(JsonHelper.ToJsonString(_list));
             return this._replyMsg;
         }
        

@@ -71,8 +71,7 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyMsg = new JsonData();
-            this._replyMsg = base.DealSendData(result); 
+            this._replyMsg = base.DealSendData(result);
              return this._replyMsg;
         }
 
@@ -80,9 +79,7 @@ namespace com.alrato.zalrilor.BusinessLayer
         {
             try
             {
-                ResultPacket rpk = SMSBll.MakeSMSCodeAndSend(_phone, (LANVAREX_SMSCode.EnumSMSTradeType)_smstype);
-
-                return rpk;
+                return SMSBll.MakeSMSCodeAndSend(_phone, (LANVAREX_SMSCode.EnumSMSTradeType)_smstype);
             }
             catch (Exception ex)
             {

@@ -147,7 +147,6 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// <returns></returns>
         public ResultPacket CheckPhoneLogin(string phoneNo, string validCode, out string ResponseStr)
         {
-            resultPackage result = new resultPackage();
             ResultPacket resultpack = new ResultPacket();
             LoginCheckPassPackage checktempp = new LoginCheckPassPackage();
             ResponseStr = "";
@@ -243,8 +242,7 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// <returns></returns>
         public resultPackage UserLoginOut()
         {
-            resultPackage result = new resultPackage();
-            result = CheckLoginSession();//验证是否登录
+            resultPackage result = CheckLoginSession();//验证是否登录
             if (result.resultcode != "0")
             {
                 result = new resultPackage();
@@ -465,7 +463,6 @@ namespace com.alrato.zalrilor.BusinessLayer
             }
 
             Save_User_Login_Info();
-            respon = new ResultPacket();
             respon = WriteMemLog(EnumLogType.LoginNet, clientType, EnumLogStatus.SUCCESS, phoneNo, String.Format("{0},{1}登录成功_", accounttype, uid), "操作成功");
 
             return respon;

@@ -102,7 +102,6 @@ namespace com.alrato.zalrilor.BusinessLayer
         {
             DataSet DS = new DataSet();
             Decimal RowCount = 0;
-            StringBuilder strWhere = new StringBuilder();
             DS = new DD_Members_StepLogDAL().GetCarbonCurrencyByPage(mobileNo, out RowCount);
 
             DataTable dataresultTable = DS.Tables[0];
@@ -116,11 +115,8 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public string GetCarbonToday(string mobileNo)
         {
-            DataTable dt = new DataTable();
-            
-            dt = new DD_Members_StepLogDAL().GetCarbonCurrencyToday(mobileNo);
-            string strResult = JsonHelper.DataTableToJson("ResultTable", dt);          
-            return strResult;
+            DataTable dt = new DD_Members_StepLogDAL().GetCarbonCurrencyToday(mobileNo);
+            return JsonHelper.DataTableToJson("ResultTable", dt);
         }
     }
 }

@@ -11,8 +11,7 @@ namespace com.alrato.zalrilor.BusinessLayer
     {
         public static List<LANVAREX_Page_Router> GetRoutes()
         {
-            List<LANVAREX_Page_Router> Routes = new LANVAREX_Page_RouterDAL().GetRoutes(EnumCommonStatus.正常);
-            return Routes;
+            return new LANVAREX_Page_RouterDAL().GetRoutes(EnumCommonStatus.正常);
         }
     }
 }

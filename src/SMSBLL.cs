@@ -23,10 +23,8 @@ namespace com.alrato.zalrilor.BusinessLayer
             SendMessageAPI messageApi = new SendMessageAPI("", receivers, message, expiretime, maxsendcount, smssign, tradekeyid, smstype, isfixtime, fixtime, "sendmessage", tradecode, merchantid, orderno);
 
             #endregion
-            ResultPacket Response = new ResultPacket();
-
             //向服务端发送请求
-            Response = messageApi.Execute();
+            ResultPacket Response = messageApi.Execute();
 
             //执行失败
             if (Response.IsError)
@@ -49,10 +47,8 @@ namespace com.alrato.zalrilor.BusinessLayer
 
 
             #endregion
-            ResultPacket Response = new ResultPacket();
-
             //向服务端发送请求
-            Response = mailApi.Execute();
+            ResultPacket Response = mailApi.Execute();
 
             //执行失败
             if (Response.IsError)
@@ -75,10 +71,8 @@ namespace com.alrato.zalrilor.BusinessLayer
             SendWeiXinAPI wxApi = new SendWeiXinAPI(tradetype, Sender, receivers, message, expiretime, maxsendcount, wxtype, tradekeyid, channelid, isfixtime, fixtime, TradeCode);
 
             #endregion
-            ResultPacket Response = new ResultPacket();
-
             //向服务端发送请求
-            Response = wxApi.Execute();
+            ResultPacket Response = wxApi.Execute();
 
             //执行失败
             if (Response.IsError)

@@ -175,17 +175,14 @@ namespace com.alrato.zalrilor.BusinessLayer
         {
             // Only these fields are signed, in this order after merchantid and tradetype. Mail
             // subject, resend count and task level are sent but not covered by the mac.
-            string sb = GetListByParams(_requestList,"orderno", "tradetime", "sender", "receivers", "message", "expiretime", "emailtype", "isfixtime", "fixtime");
-            return sb;
+            return GetListByParams(_requestList,"orderno", "tradetime", "sender", "receivers", "message", "expiretime", "emailtype", "isfixtime", "fixtime");
 
         }
         protected override ResultPacket DealProcess()
         {
             // No reply handling for mail. A default ResultPacket is what Execute treats as
             // success.
-            ResultPacket result = new ResultPacket();
-
-            return result;
+            return new ResultPacket();
         }
     }
 }

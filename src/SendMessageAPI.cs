@@ -187,17 +187,14 @@ namespace com.alrato.zalrilor.BusinessLayer
         {
             // tradecode comes first here, so the full string is merchantid + tradetype + tradecode
             // + orderno + ... + fixtime, followed by the key. Changing this order changes the mac.
-            string sb = GetListByParams(_requestList, "tradecode" ,"orderno", "tradetime", "sender", "receivers", "message", "expiretime", "maxsendcount", "smssign", "tradekeyid", "smstype", "channelid", "isfixtime", "fixtime");
-            return sb;
+            return GetListByParams(_requestList, "tradecode" ,"orderno", "tradetime", "sender", "receivers", "message", "expiretime", "maxsendcount", "smssign", "tradekeyid", "smstype", "channelid", "isfixtime", "fixtime");
             
         }
         protected override ResultPacket DealProcess()
         {
             // No reply handling. A default ResultPacket is returned, and Execute treats it as
             // success.
-            ResultPacket result = new ResultPacket();
-
-            return result;
+            return new ResultPacket();
         }
     }
 }

@@ -48,9 +48,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             }
 
             var q = from s in strList orderby s select s;
-            string r = string.Join("", q);
-
-            return r;
+            return string.Join("", q);
         }
 
         /// <summary>
@@ -63,9 +61,7 @@ namespace com.alrato.zalrilor.BusinessLayer
         }
         protected override ResultPacket DealProcess()
         {
-            ResultPacket result = new ResultPacket();
-
-            return result;
+            return new ResultPacket();
         }
     }
 }

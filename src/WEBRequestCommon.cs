@@ -47,8 +47,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             {
                 LANVAREX_API_SendLog.resultPackage pak = new LANVAREX_API_SendLog.resultPackage();
                 pak = (LANVAREX_API_SendLog.resultPackage)JsonHelper.FromJsonString(pak, this.ResponseStr);
-               ResultPacket rpk  = new ResultPacket(pak.resultCode != "1", pak.resultCode, pak.resultMessage);
-                return rpk;
+                return new ResultPacket(pak.resultCode != "1", pak.resultCode, pak.resultMessage);
             }
             catch
             {

@@ -108,7 +108,6 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// </summary>
         public override JsonData DealSendData(ResultPacket result)
         {
-            _replyMsg = new JsonData();
             _replyMsg = base.DealSendData(result);
             _replyMsg["keys"] = JsonMapper.ToObject(JsonMapper.ToJson(_keys));
             _replyMsg["serialNumber"] = _serialNumber;

@@ -182,8 +182,7 @@ namespace com.alrato.zalrilor.BusinessLayer
 
         public override JsonData DealSendData(ResultPacket result)
         {
-            this._replyMsg = new JsonData();
-            this._replyMsg = base.DealSendData(result); 
+            this._replyMsg = base.DealSendData(result);
             this._replyMsg["appUrl"] = _appUrl;
             this._replyMsg["upgradeSelect"] = _upgradeSelect;
             this._replyMsg["appVersion"] = _appVersion;

@@ -183,8 +183,7 @@ namespace com.alrato.zalrilor.BusinessLayer
 
             _url += _api_target;
 
-            ResultPacket packet = new ResultPacket();
-            return packet;
+            return new ResultPacket();
         }
         #endregion
 
@@ -213,9 +212,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             insert_entity.LocalIP = "";
             insert_entity.DateTime = DateTime.Now;
 
-            LANVAREX_API_SendLogDAL newdal = new LANVAREX_API_SendLogDAL();
-
-            newdal.Insert(insert_entity);
+            new LANVAREX_API_SendLogDAL().Insert(insert_entity);
 
             _sendLogID = insert_entity.ID;
         }
@@ -232,9 +229,7 @@ namespace com.alrato.zalrilor.BusinessLayer
 
             update_entity.ResultMessage = result.Description.Length > 200 ? result.Description.Substring(0, 200) : result.Description;
 
-            LANVAREX_API_SendLogDAL newdal = new LANVAREX_API_SendLogDAL();
-
-            newdal.Update(update_entity);
+            new LANVAREX_API_SendLogDAL().Update(update_entity);
         }
 
         #endregion

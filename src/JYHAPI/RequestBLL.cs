@@ -29,7 +29,6 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
             ResponseStr = "";
             try
             {
-                Json_Response_Base.resultPackage t_packet = new Json_Response_Base.resultPackage();
                 ResultPacket resp = new ResultPacket();
 
                 WEBRequestCommon req = new WEBRequestCommon();
@@ -100,9 +99,8 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
             LANVAREX_API_SendList.EnumSendStatus[] sendstatus = new LANVAREX_API_SendList.EnumSendStatus[] { LANVAREX_API_SendList.EnumSendStatus.待发送失败, LANVAREX_API_SendList.EnumSendStatus.待发送 };  // 获取发送列表条件
 
 
-            List<LANVAREX_API_SendList> list = new List<LANVAREX_API_SendList>();
             // Db ， 读取发送列表信息记录
-            list = new LANVAREX_API_SendListDAL().GetObjectsList(recordcount, maxfailcount, sendstatus);
+            List<LANVAREX_API_SendList> list = new LANVAREX_API_SendListDAL().GetObjectsList(recordcount, maxfailcount, sendstatus);
             packet.Description = string.Format("共{0}条,", list.Count.ToString());
             try
             {
@@ -154,8 +152,7 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
         {
             ResultPacket packet = new ResultPacket();
             // 获取静态配置信息
-            List<LANVAREX_API_StaticConfig> list = new List<LANVAREX_API_StaticConfig>();
-            list = new LANVAREX_API_StaticConfigDAL().GetObjectsList();
+            List<LANVAREX_API_StaticConfig> list = new LANVAREX_API_StaticConfigDAL().GetObjectsList();
 
             try
             {

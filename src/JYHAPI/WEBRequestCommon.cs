@@ -23,7 +23,7 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
                 {
                     return packet;
                 }
-                return new ResultPacket(); ;
+                return new ResultPacket();
             }
             catch (Exception ex)
             {
@@ -51,8 +51,7 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
             {
                 LANVAREX_API_SendLog.resultPackage resp = new LANVAREX_API_SendLog.resultPackage();
                 resp = (LANVAREX_API_SendLog.resultPackage)JsonHelper.FromJsonString(resp, ResponseStr);
-                ResultPacket packet = new ResultPacket(resp.resultCode == "-1", resp.resultCode, resp.resultMessage);
-                return packet;
+                return new ResultPacket(resp.resultCode == "-1", resp.resultCode, resp.resultMessage);
             }
             catch (Exception)
             {

@@ -235,7 +235,7 @@ namespace com.alrato.zalrilor.BusinessLayer.JYHAPI
         {
             try
             {
-                return new ResultPacket(); ;
+                return new ResultPacket();
             }
             catch (Exception ex)
             {

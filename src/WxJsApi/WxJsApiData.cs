@@ -25,9 +25,7 @@ namespace com.alrato.zalrilor.BusinessLayer.WxJsApi
         /// <returns></returns>
         public static LANVAREX_Phone_MivovexBind GetBindByOpenid(string openid)
         {
-            LANVAREX_Phone_MivovexBind bind = binddal.GetModel(openid, EnumAccountType.微信);
-
-            return bind;
+            return binddal.GetModel(openid, EnumAccountType.微信);
         }
 
 
