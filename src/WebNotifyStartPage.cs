@@ -11,7 +11,7 @@ namespace com.alrato.zalrilor.BusinessLayer
     public class WebNotifyStartPage : WebNotifyAPIBase
     {
         private string _isFirstLaunch;
-        private MDataMap _keys;
+        private StartupKeys _keys;
         private string _serialNumber;
         private string _firstUrl;
         private string[] _bootView;
@@ -28,7 +28,7 @@ namespace com.alrato.zalrilor.BusinessLayer
         /// <summary>
         /// 返回密匙
         /// </summary>
-        public MDataMap Keys
+        public StartupKeys Keys
         {
             get { return _keys; }
             set { _keys = value; }
@@ -71,7 +71,7 @@ namespace com.alrato.zalrilor.BusinessLayer
         {
             Tradetype = EnumAPITradeType.User;
             API_Target = "2001";
-            _keys = new MDataMap();
+            _keys = new StartupKeys();
             _serialNumber = "";
             _firstUrl = "";
             _pageJump = new StartupPageJump();
@@ -154,7 +154,7 @@ namespace com.alrato.zalrilor.BusinessLayer
             }
         }
         [DataContract]
-        public class MDataMap
+        public class StartupKeys
         {
             [DataMember(Name = "wechatAppId", IsRequired = true)]
             public string wechatAppId { get; set; }
